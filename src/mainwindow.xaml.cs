@@ -61,7 +61,6 @@ namespace ralrinia
             // Instance is set right after InitializeComponent, so code started from here on can
             // already reach this window.
             Instance = this;
-            GetControl();
             DataContext = new CommonViewModel();
             initFirstPageTools();
             Loaded += MainWindow_Loaded;
@@ -111,6 +110,8 @@ namespace ralrinia
             // ChangeLoginStatus sets its text limit.
             checkedMenu_1();
             ChangeLoginStatus();
+            // The update check starts last, once adornerLayer and its overlays exist.
+            GetControl();
         }
 
         private async void GetControl()
@@ -125,8 +126,8 @@ namespace ralrinia
                 File.Delete(f);
             }
 
-            // This await runs from the constructor. ShowUpdate_Mandatory after it uses
-            // adornerLayer, which only MainWindow_Loaded assigns.
+            // This runs from the end of MainWindow_Loaded, so ShowUpdate_Mandatory after it finds
+            // adornerLayer assigned.
             var control = await RequestApi.GrayControl(null);
 
             if (control["status"].ToString().Equals("0"))
@@ -326,7 +327,7 @@ namespace ralrinia
 
         public void ChangeLoginStatus()
         {
-            String userid = UserInfo.GetSettingString("userId");
+            String userid = UserInfo.GetSettingString("userid");
             if (userid != null && "" != userid)
             {
                 // loginBtnShow is a hidden RadioButton used only as a holder. The XAML binds the

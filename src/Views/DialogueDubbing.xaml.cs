@@ -317,11 +317,8 @@ namespace ralrinia.Views
                 anchorModel = anchorModel
             });
 
-            bool flag = await Synth();
-            if (flag)
-            {
-                this._mainWindow.CloseLoadingSynth();
-            }
+            await Synth();
+            this._mainWindow.CloseLoadingSynth();
 
             this.dialogueAnchorList.ItemsSource = dialogueAnchors;
             this.dialogueAnchorList.UpdateLayout();

@@ -1,0 +1,6 @@
+namespace ralrinia.Api
+{
+    public interface ICallback
+    {
+    }
+}

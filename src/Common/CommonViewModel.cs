@@ -1,0 +1,6 @@
+namespace ralrinia.Common
+{
+    public class CommonViewModel : ViewModelBase
+    {
+    }
+}
