@@ -1,5 +1,11 @@
+using Newtonsoft.Json.Linq;
 using ralrinia.Utils;
+using System;
+using System.IO;
 using Xunit;
+
+// The tests share the settings file that UserInfo keeps on disk: run them one at a time
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace ralrinia.Tests
 {
@@ -25,8 +31,19 @@ namespace ralrinia.Tests
         public void PolyphonicReadings()
         {
             Assert.True(PinyinHelper.GetPinYinArray("行").Count >= 2);
-            Assert.Equal(1, PinyinHelper.GetPinYinArray("我").Count);
+            Assert.Single(PinyinHelper.GetPinYinArray("我"));
             Assert.Null(PinyinHelper.GetPinYinArray("𠀀"));
+        }
+
+        [Fact]
+        public void SettingsAreKeptOnDiskForTheNextStart()
+        {
+            // Ctrl+S stores the workspace text under "text"; MainWindow_Loaded reads it back on the next start
+            string text = "保存的文本 " + Guid.NewGuid();
+            UserInfo.UpdateSettingString("text", text);
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ralrinia", "settings.json");
+            Assert.Equal(text, (string)JObject.Parse(File.ReadAllText(path))["text"]);
+            Assert.Equal("", UserInfo.GetSettingString("never set " + Guid.NewGuid()));
         }
     }
 }
