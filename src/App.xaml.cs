@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using ralrinia.Common;
 using ralrinia.Utils;
@@ -20,13 +21,22 @@ namespace ralrinia
 
             if (e.Args.Length > 0)
             {
-                APP.BaseUrl_data = Rebase(APP.BaseUrl_data, e.Args[0]);
-                APP.BaseUrl_mainData = Rebase(APP.BaseUrl_mainData, e.Args[0]);
-                APP.Share_mainData = Rebase(APP.Share_mainData, e.Args[0]);
-                APP.BaseUrl_advertisement = Rebase(APP.BaseUrl_advertisement, e.Args[0]);
+                PointAt(e.Args[0]);
             }
 
             base.OnStartup(e);
+        }
+
+        /// <summary>
+        /// 首次使用 APP 的地方；单独成方法且不内联，编译 OnStartup 时不会提前初始化 APP
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void PointAt(string host)
+        {
+            APP.BaseUrl_data = Rebase(APP.BaseUrl_data, host);
+            APP.BaseUrl_mainData = Rebase(APP.BaseUrl_mainData, host);
+            APP.Share_mainData = Rebase(APP.Share_mainData, host);
+            APP.BaseUrl_advertisement = Rebase(APP.BaseUrl_advertisement, host);
         }
 
         private static string Rebase(string url, string host)
