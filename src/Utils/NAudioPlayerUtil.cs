@@ -24,7 +24,7 @@ namespace ralrinia.Utils
         /// <summary>
         /// 播放地址，自行结束（含出错）时调用 stopped
         /// </summary>
-        protected void Play(string url, Action<string> stopped)
+        public void Play(string url, Action<string> stopped)
         {
             DisPose();
             try

@@ -48,12 +48,17 @@ namespace ralrinia.Views
             {
                 NAudioPlayerUtil.Instance.DisPose();
             }
-            else
-            {
-                NAudioPlayerUtil.Instance.Play(data.url, false);
-            }
             isPlaying = !isPlaying;
             playButton.Content = isPlaying ? "停止" : "播放";
+            if (isPlaying)
+            {
+                // 自行结束时按钮回到“播放”
+                NAudioPlayerUtil.Instance.Play(data.url, status =>
+                {
+                    isPlaying = false;
+                    playButton.Content = "播放";
+                });
+            }
         }
 
         private void Close(object sender, RoutedEventArgs e)

@@ -94,9 +94,16 @@ namespace ralrinia.Views
             {
                 return;
             }
-            NAudioPlayerUtil.Instance.Play(((Work)button.DataContext).url, false);
             button.Content = "停止";
             playingButton = button;
+            // 自行结束时按钮回到“播放”
+            NAudioPlayerUtil.Instance.Play(((Work)button.DataContext).url, status =>
+            {
+                if (playingButton == button)
+                {
+                    GoBack(null, null);
+                }
+            });
         }
 
         private async void Download(object sender, RoutedEventArgs e)
@@ -107,10 +114,12 @@ namespace ralrinia.Views
         /// <summary>
         /// 文本与主播交给配音工作台，并切换到工作台
         /// </summary>
-        private void Edit(object sender, RoutedEventArgs e)
+        private async void Edit(object sender, RoutedEventArgs e)
         {
             Work work = (Work)((Button)sender).DataContext;
             GoBack(null, null);
+            // 工作台从 "AnchorDatas" 查主播，还没有（或版本已变）时先获取
+            await DubbingAnchor.UpdateAnchorDatas();
             Delegate_Text.Get?.Invoke(work.text);
             Delegate_Anchor.Get?.Invoke(new Edit_Anchor(work.anchorId, work.anchorName));
         }

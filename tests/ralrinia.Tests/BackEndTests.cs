@@ -22,6 +22,7 @@ namespace ralrinia.Tests
     {
         private readonly HttpListener listener;
         private readonly string host;
+        private readonly KeptSettings kept = new KeptSettings("machineId", "time_diff", "userid");
 
         public BackEndTests()
         {
@@ -51,6 +52,7 @@ namespace ralrinia.Tests
         public void Dispose()
         {
             listener.Close();
+            kept.Dispose();
         }
 
         [Fact]
@@ -80,32 +82,23 @@ namespace ralrinia.Tests
         [Fact]
         public async Task WorksRoundTrip()
         {
-            string previousUser = UserInfo.GetSettingString("userid");
-            string user = "test-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            UserInfo.UpdateSettingString("userid", user);
-            try
+            UserInfo.UpdateSettingString("userid", "test-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            JObject saved = await RequestApi.managerUserWorks(new JObject
             {
-                JObject saved = await RequestApi.managerUserWorks(new JObject
-                {
-                    { "anchorId", "tx_101018" }, { "anchorName", "智靖" }, { "speed", "0" },
-                    { "text", "你好，世界。" }, { "url", host + "/files/none.wav" }
-                });
-                Assert.Equal("0", saved["status"].ToString());
-                string id = saved["id"].ToString();
+                { "anchorId", "tx_101018" }, { "anchorName", "智靖" }, { "speed", "0" },
+                { "text", "你好，世界。" }, { "url", host + "/files/none.wav" }
+            });
+            Assert.Equal("0", saved["status"].ToString());
+            string id = saved["id"].ToString();
 
-                JObject listed = await RequestApi.getUserWorks_new(null);
-                JObject work = Assert.Single((JArray)listed["works"]) as JObject;
-                Assert.Equal(id, work["id"].ToString());
-                Assert.Equal("你好，世界。", work["text"].ToString());
+            JObject listed = await RequestApi.getUserWorks_new(null);
+            JObject work = Assert.Single((JArray)listed["works"]) as JObject;
+            Assert.Equal(id, work["id"].ToString());
+            Assert.Equal("你好，世界。", work["text"].ToString());
 
-                JObject deleted = await RequestApi.deleteWorks(new JObject { { "id", id } });
-                Assert.Equal("0", deleted["status"].ToString());
-                Assert.Empty((JArray)(await RequestApi.getUserWorks_new(null))["works"]);
-            }
-            finally
-            {
-                UserInfo.UpdateSettingString("userid", previousUser);
-            }
+            JObject deleted = await RequestApi.deleteWorks(new JObject { { "id", id } });
+            Assert.Equal("0", deleted["status"].ToString());
+            Assert.Empty((JArray)(await RequestApi.getUserWorks_new(null))["works"]);
         }
     }
 }

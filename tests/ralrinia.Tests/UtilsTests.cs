@@ -1,6 +1,7 @@
 using Newtonsoft.Json.Linq;
 using ralrinia.Utils;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
@@ -39,11 +40,38 @@ namespace ralrinia.Tests
         public void SettingsAreKeptOnDiskForTheNextStart()
         {
             // Ctrl+S stores the workspace text under "text"; MainWindow_Loaded reads it back on the next start
-            string text = "保存的文本 " + Guid.NewGuid();
-            UserInfo.UpdateSettingString("text", text);
-            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ralrinia", "settings.json");
-            Assert.Equal(text, (string)JObject.Parse(File.ReadAllText(path))["text"]);
-            Assert.Equal("", UserInfo.GetSettingString("never set " + Guid.NewGuid()));
+            using (new KeptSettings("text"))
+            {
+                string text = "保存的文本 " + Guid.NewGuid();
+                UserInfo.UpdateSettingString("text", text);
+                string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "ralrinia", "settings.json");
+                Assert.Equal(text, (string)JObject.Parse(File.ReadAllText(path))["text"]);
+                Assert.Equal("", UserInfo.GetSettingString("never set " + Guid.NewGuid()));
+            }
+        }
+    }
+
+    /// <summary>
+    /// The user's own settings that a test changes, put back when it ends ("" reads as never set)
+    /// </summary>
+    internal sealed class KeptSettings : IDisposable
+    {
+        private readonly Dictionary<string, string> before = new Dictionary<string, string>();
+
+        public KeptSettings(params string[] keys)
+        {
+            foreach (string key in keys)
+            {
+                before[key] = UserInfo.GetSettingString(key);
+            }
+        }
+
+        public void Dispose()
+        {
+            foreach (KeyValuePair<string, string> setting in before)
+            {
+                UserInfo.UpdateSettingString(setting.Key, setting.Value);
+            }
         }
     }
 }
