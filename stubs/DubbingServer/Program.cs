@@ -16,6 +16,7 @@ namespace DubbingServer
         public static void Main(string[] args)
         {
             int port = args.Length > 0 ? int.Parse(args[0]) : 8080;
+            if (args.Length > 1) Handlers.Release = args[1];
             Start(port);
             Console.WriteLine("DubbingServer listening on http://127.0.0.1:" + port + "/");
             Thread.Sleep(Timeout.Infinite);
