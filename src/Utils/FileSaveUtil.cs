@@ -12,7 +12,21 @@ namespace ralrinia.Utils
         /// <summary>
         /// 让用户选择保存位置，下载地址的内容保存到该文件；取消或失败返回 false
         /// </summary>
-        public static async Task<bool> SaveUrl(string url, string fileName)
+        public static Task<bool> SaveUrl(string url, string fileName)
+        {
+            return Save(fileName, async path =>
+            {
+                using (var httpClient = new HttpClient())
+                {
+                    File.WriteAllBytes(path, await httpClient.GetByteArrayAsync(url));
+                }
+            }, "下载失败");
+        }
+
+        /// <summary>
+        /// 让用户选择保存位置，由 write 写入该路径，提示保存结果（失败时以 failure 开头）；取消或失败返回 false
+        /// </summary>
+        public static async Task<bool> Save(string fileName, Func<string, Task> write, string failure = "保存失败")
         {
             string path = PickSavePath(fileName);
             if (path == null)
@@ -21,16 +35,13 @@ namespace ralrinia.Utils
             }
             try
             {
-                using (var httpClient = new HttpClient())
-                {
-                    File.WriteAllBytes(path, await httpClient.GetByteArrayAsync(url));
-                }
+                await write(path);
                 MessageBox.Show("已保存到 " + path);
                 return true;
             }
             catch (Exception ex)
             {
-                MessageBox.Show("下载失败：" + ex.Message);
+                MessageBox.Show(failure + "：" + ex.Message);
                 return false;
             }
         }
@@ -38,7 +49,7 @@ namespace ralrinia.Utils
         /// <summary>
         /// 保存文件对话框，取消返回 null
         /// </summary>
-        public static string PickSavePath(string fileName)
+        private static string PickSavePath(string fileName)
         {
             string extension = Path.GetExtension(fileName);
             var dialog = new SaveFileDialog

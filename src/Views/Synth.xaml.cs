@@ -77,27 +77,14 @@ namespace ralrinia.Views
         /// </summary>
         private async void DownloadWav(object sender, RoutedEventArgs e)
         {
-            string path = FileSaveUtil.PickSavePath("配音.wav");
-            if (path == null)
-            {
-                return;
-            }
             string url = data.url;
-            try
+            await FileSaveUtil.Save("配音.wav", path => Task.Run(() =>
             {
-                await Task.Run(() =>
+                using (var reader = new MediaFoundationReader(url))
                 {
-                    using (var reader = new MediaFoundationReader(url))
-                    {
-                        WaveFileWriter.CreateWaveFile(path, reader);
-                    }
-                });
-                MessageBox.Show("已保存到 " + path);
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("保存失败：" + ex.Message);
-            }
+                    WaveFileWriter.CreateWaveFile(path, reader);
+                }
+            }));
         }
 
         /// <summary>
@@ -148,20 +135,7 @@ namespace ralrinia.Views
                 return;
             }
 
-            string path = FileSaveUtil.PickSavePath("配音.lrc");
-            if (path == null)
-            {
-                return;
-            }
-            try
-            {
-                File.WriteAllText(path, result["lrc"].ToString(), Encoding.UTF8);
-                MessageBox.Show("已保存到 " + path);
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("保存失败：" + ex.Message);
-            }
+            await FileSaveUtil.Save("配音.lrc", path => Task.Run(() => File.WriteAllText(path, result["lrc"].ToString(), Encoding.UTF8)));
         }
 
         /// <summary>
