@@ -1,7 +1,10 @@
-// Stand-in for the dubbing back end behind src/Api/RequestApi.cs: the media it makes in place of real speech,
-// video and QR codes (WAVs of silence, joined WAVs, small PNG placeholders).
+// Stand-in for the dubbing back end behind src/Api/RequestApi.cs: the media it makes. Speech is spoken by Debian's
+// espeak-ng and audio and video are decoded and encoded by Debian's ffmpeg, both run as processes
+// (apt-get install espeak-ng ffmpeg). Plain placeholders: the catalogue's music is silence, QR codes and icons are small PNGs.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -10,12 +13,78 @@ namespace DubbingServer
 {
     public static class Media
     {
-        private const int Rate = 16000; // 16 kHz mono 16-bit PCM
+        private const int Rate = 16000; // the placeholder music: 16 kHz mono 16-bit PCM
 
         /// <summary>
-        /// Seconds of speech the stand-in gives a text: 0.2 s a character, at least 0.5 s.
+        /// A WAV (22.05 kHz mono 16-bit) of the SSML spoken by espeak-ng: voice such as "cmn-latn-pinyin+m3", rate in words
+        /// a minute (175 normal), pitch 0 to 99, amplitude 0 to 200 (100 normal).
         /// </summary>
-        public static double SpeechSeconds(string text) => Math.Max(0.5, 0.2 * (text ?? "").Length);
+        public static byte[] Speak(string ssml, string voice, int rate, int pitch, int amplitude)
+        {
+            return Run("espeak-ng", "-m -v " + voice + " -s " + rate + " -p " + pitch + " -a " + amplitude + " -f {in} -w {out}",
+                Encoding.UTF8.GetBytes(ssml), ".wav");
+        }
+
+        /// <summary>
+        /// Runs ffmpeg with args, where {in} is the input (none when null) and {out} the file it writes, of that extension.
+        /// </summary>
+        public static byte[] Ffmpeg(string args, string extension, byte[] input = null)
+        {
+            return Run("ffmpeg", "-nostdin -y -loglevel error " + args, input, extension);
+        }
+
+        /// <summary>
+        /// The WAV in the format its extension names (".mp3", ".m4a", ...); as it is for ".wav" or none.
+        /// </summary>
+        public static byte[] Encode(byte[] wav, string extension)
+        {
+            return extension == "" || extension == ".wav" ? wav : Ffmpeg("-i {in} {out}", extension, wav);
+        }
+
+        /// <summary>
+        /// An MP4 (H.264 and AAC) of the audio over a plain background; with no audio, 3 s of silence.
+        /// </summary>
+        public static byte[] Video(byte[] audio)
+        {
+            return Ffmpeg("-f lavfi -i color=c=0x4a6fa5:s=640x360:r=10 " + (audio == null ? "-f lavfi -t 3 -i anullsrc" : "-i {in}") +
+                " -shortest -fflags +shortest -max_interleave_delta 100M -c:v libx264 -pix_fmt yuv420p -c:a aac {out}", ".mp4", audio);
+        }
+
+        /// <summary>
+        /// Runs a program on files in a folder of its own; a failure throws with a message for the client.
+        /// </summary>
+        private static byte[] Run(string program, string args, byte[] input, string extension)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "DubbingServer-" + Guid.NewGuid().ToString("N"));
+            string inPath = Path.Combine(folder, "in"), outPath = Path.Combine(folder, "out" + extension);
+            Directory.CreateDirectory(folder);
+            try
+            {
+                if (input != null) File.WriteAllBytes(inPath, input);
+                var start = new ProcessStartInfo(program, args.Replace("{in}", "\"" + inPath + "\"").Replace("{out}", "\"" + outPath + "\""))
+                {
+                    UseShellExecute = false, RedirectStandardError = true, CreateNoWindow = true
+                };
+                Process process;
+                try { process = Process.Start(start); }
+                catch (Win32Exception) { throw new InvalidOperationException("处理服务缺少 " + program + "，请先安装 espeak-ng 和 ffmpeg"); }
+                using (process)
+                {
+                    string error = process.StandardError.ReadToEnd();
+                    process.WaitForExit();
+                    if (process.ExitCode != 0 || !File.Exists(outPath))
+                    {
+                        Console.Error.WriteLine(program + ": " + error);
+                        throw new InvalidDataException("文件无法处理，格式不支持或已损坏");
+                    }
+                }
+                return File.ReadAllBytes(outPath);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
 
         public static byte[] Silence(double seconds)
         {
@@ -23,13 +92,16 @@ namespace DubbingServer
         }
 
         /// <summary>
-        /// Joins WAVs made by Silence (44-byte header, same format) into one.
+        /// Joins WAVs of one format with 44-byte headers (espeak-ng's) into one.
         /// </summary>
         public static byte[] Join(IEnumerable<byte[]> wavs)
         {
-            var pcm = new MemoryStream();
-            foreach (byte[] wav in wavs) pcm.Write(wav, 44, wav.Length - 44);
-            return Wav(pcm.ToArray());
+            var joined = new MemoryStream();
+            foreach (byte[] wav in wavs) joined.Write(wav, joined.Length == 0 ? 0 : 44, joined.Length == 0 ? wav.Length : wav.Length - 44);
+            byte[] bytes = joined.ToArray();
+            BitConverter.GetBytes(bytes.Length - 8).CopyTo(bytes, 4);
+            BitConverter.GetBytes(bytes.Length - 44).CopyTo(bytes, 40);
+            return bytes;
         }
 
         private static byte[] Wav(byte[] pcm)

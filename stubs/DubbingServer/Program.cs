@@ -101,7 +101,8 @@ namespace DubbingServer
         private static string Json(JObject o) => o.ToString(Formatting.None);
 
         private static string ContentType(string name) =>
-            name.EndsWith(".wav") ? "audio/wav" : name.EndsWith(".png") ? "image/png" : "application/octet-stream";
+            name.EndsWith(".wav") ? "audio/wav" : name.EndsWith(".mp3") ? "audio/mpeg" : name.EndsWith(".mp4") ? "video/mp4"
+            : name.EndsWith(".png") ? "image/png" : "application/octet-stream";
 
         private static void Send(HttpListenerContext context, int status, string type, string text)
         {

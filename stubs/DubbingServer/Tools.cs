@@ -1,6 +1,6 @@
 // Stand-in for the dubbing back end behind src/Api/RequestApi.cs: the audio tools (smallTools, md5modify), done with
-// NAudio's managed readers, writers and sample providers, and NLayer for MP3. Answers are 16-bit WAVs. No encoder or
-// video decoder runs here: "format" to mp3, aac, flac or m4a answers the input as WAV, and "extract" answers silence.
+// NAudio's managed readers, writers and sample providers, NLayer for MP3, and ffmpeg (Media) for decoding the other
+// formats, encoding the answers and taking the sound out of a video.
 using NAudio.Wave;
 using NAudio.Wave.SampleProviders;
 using NLayer;
@@ -15,16 +15,40 @@ namespace DubbingServer
 {
     public static class Tools
     {
+        private static readonly string[] Formats = { "mp3", "wav", "aac", "flac", "m4a" };
+
         /// <summary>
-        /// A smallTools answer: "type" names the tool, "value" its parameter, files the uploads in the order of "urls".
-        /// Wrong input throws, with a message for the client.
+        /// A smallTools answer in the format of extension: "type" names the tool, "value" its parameter, files the uploads
+        /// in the order of "urls". Wrong input throws, with a message for the client.
         /// </summary>
-        public static byte[] SmallTool(string type, string value, IList<byte[]> files)
+        public static byte[] SmallTool(string type, string value, IList<byte[]> files, string extension)
         {
             if (type == "extract")
             {
-                return Media.Silence(3);
+                // the video's sound
+                return Media.Ffmpeg("-i {in} -vn {out}", extension, files[0]);
             }
+            if (type == "format" && !Formats.Contains(value))
+            {
+                throw new InvalidDataException("不支持的格式：" + value);
+            }
+            return Media.Encode(Edit(type, value, files), extension);
+        }
+
+        /// <summary>
+        /// Seconds of audio in a file.
+        /// </summary>
+        public static double Seconds(byte[] file)
+        {
+            ISampleProvider samples = Open(file);
+            return (double)Count(samples) / samples.WaveFormat.SampleRate / samples.WaveFormat.Channels;
+        }
+
+        /// <summary>
+        /// The tool's work as a 16-bit WAV.
+        /// </summary>
+        private static byte[] Edit(string type, string value, IList<byte[]> files)
+        {
             ISampleProvider audio = Open(files[0]);
             switch (type)
             {
@@ -98,29 +122,30 @@ namespace DubbingServer
         }
 
         /// <summary>
-        /// The samples of an uploaded WAV (PCM or float) or MP3.
+        /// The samples of an uploaded WAV (PCM or float), MP3, or other audio that ffmpeg decodes.
         /// </summary>
         private static ISampleProvider Open(byte[] file)
         {
             string head = Encoding.ASCII.GetString(file, 0, Math.Min(12, file.Length));
-            if (head.StartsWith("RIFF") && head.EndsWith("WAVE"))
-            {
-                var reader = new WaveFileReader(new MemoryStream(file));
-                WaveFormat format = reader.WaveFormat;
-                if (format.Encoding == WaveFormatEncoding.Extensible && format is WaveFormatExtraData extensible)
-                {
-                    // WAVE_FORMAT_EXTENSIBLE (24-bit, multichannel): read as the PCM or float (tag 3) format its SubFormat names
-                    format = BitConverter.ToInt16(extensible.ExtraData, 6) == 3 ? WaveFormat.CreateIeeeFloatWaveFormat(format.SampleRate, format.Channels)
-                        : new WaveFormat(format.SampleRate, format.BitsPerSample, format.Channels);
-                    return new RawSourceWaveStream(reader, format).ToSampleProvider();
-                }
-                return reader.ToSampleProvider();
-            }
-            if (head.StartsWith("ID3") || file.Length > 1 && file[0] == 0xFF && (file[1] & 0xE0) == 0xE0)
+            // an MP3 frame sync has a layer; ADTS AAC's has none
+            if (head.StartsWith("ID3") || file.Length > 1 && file[0] == 0xFF && (file[1] & 0xE0) == 0xE0 && (file[1] & 0x06) != 0)
             {
                 return new Mp3Samples(new MpegFile(new MemoryStream(file)));
             }
-            throw new InvalidDataException("处理服务只支持 WAV 和 MP3 文件");
+            if (!head.StartsWith("RIFF") || !head.EndsWith("WAVE"))
+            {
+                file = Media.Ffmpeg("-i {in} {out}", ".wav", file);
+            }
+            var reader = new WaveFileReader(new MemoryStream(file));
+            WaveFormat format = reader.WaveFormat;
+            if (format.Encoding == WaveFormatEncoding.Extensible && format is WaveFormatExtraData extensible)
+            {
+                // WAVE_FORMAT_EXTENSIBLE (24-bit, multichannel): read as the PCM or float (tag 3) format its SubFormat names
+                format = BitConverter.ToInt16(extensible.ExtraData, 6) == 3 ? WaveFormat.CreateIeeeFloatWaveFormat(format.SampleRate, format.Channels)
+                    : new WaveFormat(format.SampleRate, format.BitsPerSample, format.Channels);
+                return new RawSourceWaveStream(reader, format).ToSampleProvider();
+            }
+            return reader.ToSampleProvider();
         }
 
         /// <summary>
