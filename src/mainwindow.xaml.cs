@@ -144,10 +144,10 @@ namespace ralrinia
                 string version = newversioncode.Split('|')[0];
                 string path = newversioncode.Split('|')[1];
 
-                // Version parts are joined as plain digits before comparing. A server version of
-                // "1.2.0" becomes 120, which beats the built-in 117 and forces the update overlay.
-                int v1 = int.Parse(version.Replace(".", ""));
-                int v3 = int.Parse("1.1.7".Replace(".", ""));
+                // Versions are compared part by part, so "2.0" and "1.2.0" both beat the built-in
+                // 1.1.7 and force the update overlay.
+                Version v1 = new Version(version);
+                Version v3 = new Version("1.1.7");
                 if (v3 < v1)
                 {
                     ShowUpdate_Mandatory();
