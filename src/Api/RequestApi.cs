@@ -26,7 +26,7 @@ namespace ralrinia.Api
         public static async Task<JObject> requestSynth(string requestUrl, string cmd, JObject param)
         {
             JObject jsonObj = Param.requestParam(cmd, param, "0");
-            var httpClient = new HttpClient(new HttpClientHandler { Proxy = null }) { };
+            using var httpClient = new HttpClient(new HttpClientHandler { Proxy = null }) { };
             string jsonstring = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj);
             string url = requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0];
             string machineid = "";
@@ -88,7 +88,7 @@ namespace ralrinia.Api
 
             JObject jsonObj = Param.requestParam(cmd, param, timestamp);
             RequestCount++;
-            var httpClient = new HttpClient(new HttpClientHandler { Proxy = null }) { };
+            using var httpClient = new HttpClient(new HttpClientHandler { Proxy = null }) { };
             string jsonstring = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj);
             string machineid = UserInfo.GetSettingString("machineId");
             string aeskey = "";
@@ -110,7 +110,7 @@ namespace ralrinia.Api
         public static async Task<JObject> requestWorks(string requestUrl, string cmd, JObject param)
         {
             JObject jsonObj = Param.requestParam(cmd, param, "0");
-            var httpClient = new HttpClient() { };
+            using var httpClient = new HttpClient() { };
             string jsonstring = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj);
             string url = requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0];
             string aeskey = "my" + url + "wi";
@@ -125,7 +125,7 @@ namespace ralrinia.Api
         public static async Task<JObject> requestAdvertisement(string requestUrl, string cmd, JObject param)
         {
             JObject jsonObj = Param.requestParam(cmd, param, "0");
-            var httpClient = new HttpClient() { };
+            using var httpClient = new HttpClient() { };
             string jsonstring = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj);
             var stringContent = new StringContent(jsonstring, Encoding.UTF8, "application/json");
             var httpResponse = await httpClient.PostAsync(requestUrl, stringContent);
@@ -137,7 +137,7 @@ namespace ralrinia.Api
         public static async Task<JObject> requestTimeStamp(string requestUrl, string cmd, JObject param)
         {
             JObject jsonObj = Param.requestParam(cmd, param, "0");
-            var httpClient = new HttpClient(new HttpClientHandler { Proxy = null }) { };
+            using var httpClient = new HttpClient(new HttpClientHandler { Proxy = null }) { };
             string jsonstring = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj);
             string machineid = UserInfo.GetSettingString("machineId");
             string aeskey = "";
