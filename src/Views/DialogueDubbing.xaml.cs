@@ -317,8 +317,15 @@ namespace ralrinia.Views
                 anchorModel = anchorModel
             });
 
-            await Synth();
+            bool flag = await Synth();
             this._mainWindow.CloseLoadingSynth();
+
+            // A line that failed to synthesize is taken out again, and its text stays in the box.
+            if (!flag)
+            {
+                dialogueAnchors.Remove(dialogueAnchors.Last());
+                return;
+            }
 
             this.dialogueAnchorList.ItemsSource = dialogueAnchors;
             this.dialogueAnchorList.UpdateLayout();
@@ -367,6 +374,11 @@ namespace ralrinia.Views
             // The split call is sent with empty text and is used only to obtain a taskId that
             // every frame shares.
             string taskId = await this.SplitText_();
+            if ("" == taskId)
+            {
+                ChangePlayStatus("-1");
+                return;
+            }
             for (int i = 0; i < this.dialogueAnchors.Count; i++)
             {
                 // Frames are numbered 0 to Count-1, with Count as the total. For example, three
@@ -425,8 +437,8 @@ namespace ralrinia.Views
 
         /// <summary>
         /// Requests the merged audio for the whole task. currentFrame is the last index: three
-        /// lines send currentFrame 2 and totalFrame 3. It returns "" when there is no response, and
-        /// both callers treat "" as failure.
+        /// lines send currentFrame 2 and totalFrame 3. It returns "" when there is no response or
+        /// it has no intactOssUrl, and both callers treat "" as failure.
         /// </summary>
         private async Task<string> getIntactUrl(int totalFrames,string taskId)
         {
@@ -449,7 +461,8 @@ namespace ralrinia.Views
                 {"taskId",taskId},
             });
 
-            if (null == intactObject)
+            // An error reply carries no intactOssUrl and fails the same way.
+            if (null == intactObject || null == intactObject["intactOssUrl"])
             {
                 MessageBox.Show("获取完整音频失败，请重试！");
                 return "";
@@ -571,7 +584,7 @@ namespace ralrinia.Views
         {
             // Only active output (render) endpoints count. Disabled or unplugged devices are
             // ignored.
-            MMDeviceEnumerator enumerator = new MMDeviceEnumerator();
+            using MMDeviceEnumerator enumerator = new MMDeviceEnumerator();
             var devices = enumerator.EnumerateAudioEndPoints(DataFlow.Render, DeviceState.Active);
             if (devices.Count <= 0)
             {
@@ -685,6 +698,11 @@ namespace ralrinia.Views
             _mainWindow.ShowLoadingSynth();
 
             string taskId = await this.SplitText_();
+            if ("" == taskId)
+            {
+                _mainWindow.CloseLoadingSynth();
+                return;
+            }
 
             string totalText = "";
             for (int i = 0; i < this.dialogueAnchors.Count; i++)
@@ -736,7 +754,8 @@ namespace ralrinia.Views
                 {"text",""}
             });
 
-            return response["taskId"].ToString();
+            // "" when the request failed; both callers treat "" as failure.
+            return null == response ? "" : response["taskId"].ToString();
         }
     }
 }

@@ -380,7 +380,7 @@ namespace ralrinia.Views
 
         public void BackgroundMusic_Change(BackgroundMusicModel backgroundMusicModel_)
         {
-            this.backgroundMusicName.Text = "123";
+            this.backgroundMusicName.Text = backgroundMusicModel_.name;
             this.backgroundMusicModel = backgroundMusicModel_;
         }
 
@@ -425,6 +425,13 @@ namespace ralrinia.Views
 
             // 文本5000或10000字分割
             splitData = await SplitText();
+            if (null == splitData)
+            {
+                Playing(null, null);
+                this._mainWindow.CloseLoadingSynth();
+
+                return;
+            }
 
             // Segments are synthesized strictly in order. The first failure abandons the whole
             // recording.
@@ -496,14 +503,14 @@ namespace ralrinia.Views
                      { "taskId", splitData.taskId }
                  });
 
-            if (synthResult == null)
+            // An error reply carries no intactOssUrl and fails the same way.
+            if (synthResult == null || synthResult["intactOssUrl"] == null)
             {
                 MessageBox.Show("获取完整音频失败，请重试！");
                 return false;
             }
 
 
-            // A non-null result is assumed to carry intactOssUrl.
             string mp3Url = synthResult["intactOssUrl"].ToString();
             splitData.intactUrl = mp3Url;
 
@@ -518,7 +525,7 @@ namespace ralrinia.Views
         /// </summary>
         public bool CheckAudioDevice()
         {
-            var enumerator = new NAudio.CoreAudioApi.MMDeviceEnumerator();
+            using var enumerator = new NAudio.CoreAudioApi.MMDeviceEnumerator();
             // Only active output endpoints count. Disabled or unplugged devices make this fail.
             var devices = enumerator.EnumerateAudioEndPoints(NAudio.CoreAudioApi.DataFlow.Render, NAudio.CoreAudioApi.DeviceState.Active);
             if (devices.Count > 0)
@@ -551,6 +558,11 @@ namespace ralrinia.Views
                     { "text", text }
                 });
 
+            // A failed split was already shown by requestSynth; callers stop on null.
+            if (null == dt)
+            {
+                return null;
+            }
 
 
             int totalFrames = (int)dt["totalFrames"];
@@ -593,7 +605,7 @@ namespace ralrinia.Views
 
             // 文本5000或10000字分割
             splitData = await SplitText();
-            if (!await Synth())
+            if (null == splitData || !await Synth())
             {
                 Playing(null, null);
                 return;
