@@ -26,9 +26,9 @@ namespace ralrinia.Api
         public static async Task<JObject> requestSynth(string requestUrl, string cmd, JObject param)
         {
             JObject jsonObj = Param.requestParam(cmd, param, "0");
-            using var httpClient = new HttpClient(new HttpClientHandler { Proxy = null }) { };
+            using var httpClient = new HttpClient(new HttpClientHandler { Proxy = null });
             string jsonstring = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj);
-            string url = requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0];
+            string code = requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0];
             string machineid = "";
             string aeskey = "";
             if (UserInfo.GetSettingString("machineId").Length > 0)
@@ -45,7 +45,7 @@ namespace ralrinia.Api
             {
                 aeskey += machineid[i];
             }
-            var stringContent = new StringContent(AesUtil.Encrypt(jsonstring, "winp" + url + aeskey, ""), Encoding.UTF8, "application/json");
+            var stringContent = new StringContent(AesUtil.Encrypt(jsonstring, APP.WinKeyPreFix + code + aeskey, ""), Encoding.UTF8, "application/json");
             var httpResponse = await httpClient.PostAsync(requestUrl, stringContent);
             JObject response = JObject.Parse(httpResponse.Content.ReadAsStringAsync().Result);
 
@@ -63,7 +63,7 @@ namespace ralrinia.Api
                 }
                 return null;
             }
-            return JObject.Parse(AesUtil.Decrypt(response["data"].ToString(), "winp" + url + aeskey, ""));
+            return JObject.Parse(AesUtil.Decrypt(response["data"].ToString(), APP.WinKeyPreFix + code + aeskey, ""));
         }
 
         public static async Task<JObject> request(string requestUrl, string cmd, JObject param)
@@ -72,32 +72,30 @@ namespace ralrinia.Api
             if (RequestCount == 0)
             {
                 JObject timeJson = await RequestApi.GetTimestamp(null);
-                int ctime = Convert.ToInt32(timeJson["timestamp"].ToString());
+                int serverTime = Convert.ToInt32(timeJson["timestamp"].ToString());
                 int sysTime = (int)(DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds;
-                int ddf = ctime - sysTime;
-                timestamp = ctime.ToString();
-                UserInfo.UpdateSettingString("time_diff", ddf.ToString());
+                int timeDiff = serverTime - sysTime;
+                timestamp = serverTime.ToString();
+                UserInfo.UpdateSettingString("time_diff", timeDiff.ToString());
             }
             else
             {
                 int sysTime = (int)(DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds;
-                int ddf = Convert.ToInt32(UserInfo.GetSettingString("time_diff"));
-                timestamp = (sysTime + ddf).ToString();
+                int timeDiff = Convert.ToInt32(UserInfo.GetSettingString("time_diff"));
+                timestamp = (sysTime + timeDiff).ToString();
             }
 
 
             JObject jsonObj = Param.requestParam(cmd, param, timestamp);
             RequestCount++;
-            using var httpClient = new HttpClient(new HttpClientHandler { Proxy = null }) { };
+            using var httpClient = new HttpClient(new HttpClientHandler { Proxy = null });
             string jsonstring = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj);
             string machineid = UserInfo.GetSettingString("machineId");
-            string aeskey = "";
-            aeskey += machineid[3] + "" + machineid[7] + "" + machineid[11] + "" + machineid[15];
-            var stringContent = new StringContent(DesUtil.Encrypt(jsonstring, requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0] + aeskey), Encoding.UTF8, "text/html");
+            string deskey = machineid[3] + "" + machineid[7] + "" + machineid[11] + "" + machineid[15];
+            var stringContent = new StringContent(DesUtil.Encrypt(jsonstring, requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0] + deskey), Encoding.UTF8, "text/html");
 
             var httpResponse = await httpClient.PostAsync(requestUrl, stringContent);
-            JObject response = (JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(DesUtil.Decrypt(httpResponse.Content.ReadAsStringAsync().Result, requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0] + aeskey));
-            return response;
+            return (JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(DesUtil.Decrypt(httpResponse.Content.ReadAsStringAsync().Result, requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0] + deskey));
         }
 
         /// <summary>
@@ -110,22 +108,22 @@ namespace ralrinia.Api
         public static async Task<JObject> requestWorks(string requestUrl, string cmd, JObject param)
         {
             JObject jsonObj = Param.requestParam(cmd, param, "0");
-            using var httpClient = new HttpClient() { };
+            using var httpClient = new HttpClient();
             string jsonstring = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj);
-            string url = requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0];
-            string aeskey = "my" + url + "wi";
-            var stringContent = new StringContent(DesUtil.Encrypt(jsonstring, aeskey), Encoding.UTF8, "application/json");
+            string code = requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0];
+            string deskey = "my" + code + "wi";
+            var stringContent = new StringContent(DesUtil.Encrypt(jsonstring, deskey), Encoding.UTF8, "application/json");
             var httpResponse = await httpClient.PostAsync(requestUrl, stringContent);
             JObject response = JObject.Parse(httpResponse.Content.ReadAsStringAsync().Result);
             string data = response["data"].ToString();
 
-            return (JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(DesUtil.Decrypt(data, aeskey));
+            return (JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(DesUtil.Decrypt(data, deskey));
         }
 
         public static async Task<JObject> requestAdvertisement(string requestUrl, string cmd, JObject param)
         {
             JObject jsonObj = Param.requestParam(cmd, param, "0");
-            using var httpClient = new HttpClient() { };
+            using var httpClient = new HttpClient();
             string jsonstring = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj);
             var stringContent = new StringContent(jsonstring, Encoding.UTF8, "application/json");
             var httpResponse = await httpClient.PostAsync(requestUrl, stringContent);
@@ -137,15 +135,13 @@ namespace ralrinia.Api
         public static async Task<JObject> requestTimeStamp(string requestUrl, string cmd, JObject param)
         {
             JObject jsonObj = Param.requestParam(cmd, param, "0");
-            using var httpClient = new HttpClient(new HttpClientHandler { Proxy = null }) { };
+            using var httpClient = new HttpClient(new HttpClientHandler { Proxy = null });
             string jsonstring = Newtonsoft.Json.JsonConvert.SerializeObject(jsonObj);
             string machineid = UserInfo.GetSettingString("machineId");
-            string aeskey = "";
-            aeskey += machineid[3] + "" + machineid[7] + "" + machineid[11] + "" + machineid[15];
-            var stringContent = new StringContent(DesUtil.Encrypt(jsonstring, requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0] + aeskey), Encoding.UTF8, "text/html");
+            string deskey = machineid[3] + "" + machineid[7] + "" + machineid[11] + "" + machineid[15];
+            var stringContent = new StringContent(DesUtil.Encrypt(jsonstring, requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0] + deskey), Encoding.UTF8, "text/html");
             var httpResponse = await httpClient.PostAsync(requestUrl, stringContent);
-            JObject response = (JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(DesUtil.Decrypt(httpResponse.Content.ReadAsStringAsync().Result, requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0] + aeskey));
-            return response;
+            return (JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(DesUtil.Decrypt(httpResponse.Content.ReadAsStringAsync().Result, requestUrl.Replace("c=", "|").Split('|')[1].Split('&')[0] + deskey));
         }
     }
 
