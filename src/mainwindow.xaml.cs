@@ -120,10 +120,10 @@ namespace ralrinia
             var dir = Directory.GetCurrentDirectory();
             // A leftover "ralrinia.old" in the working directory is deleted on every start, before
             // the server request.
-            string f = Path.Combine(dir,"ralrinia.old");
-            if (File.Exists(f))
+            string oldClient = Path.Combine(dir,"ralrinia.old");
+            if (File.Exists(oldClient))
             {
-                File.Delete(f);
+                File.Delete(oldClient);
             }
 
             // This runs from the end of MainWindow_Loaded, so ShowUpdate_Mandatory after it finds
@@ -146,9 +146,9 @@ namespace ralrinia
 
                 // Versions are compared part by part, so "2.0" and "1.2.0" both beat the built-in
                 // 1.1.7 and force the update overlay.
-                Version v1 = new Version(version);
-                Version v3 = new Version("1.1.7");
-                if (v3 < v1)
+                Version newVersion = new Version(version);
+                Version currentVersion = new Version(APP.CurrentVersion);
+                if (currentVersion < newVersion)
                 {
                     ShowUpdate_Mandatory();
                 }
@@ -178,18 +178,18 @@ namespace ralrinia
             string menu = ((sender as FrameworkElement).DataContext as string).Replace(".png", "|").Split('|')[0];
             // Only the last two characters are kept: "menu-17" gives "17" and "menu-4" gives "-4".
             // A number with three or more digits would keep only its last two.
-            string vertion = menu.Substring(menu.Length - 2, 2);
+            string menuNumber = menu.Substring(menu.Length - 2, 2);
 
             // A leading dash means the number is a single digit, so "-4" is reduced to "4" to
             // match the case labels.
-            if ("-" == vertion.Substring(0, 1))
+            if ("-" == menuNumber.Substring(0, 1))
             {
-                vertion = vertion.Substring(1, 1);
+                menuNumber = menuNumber.Substring(1, 1);
             }
 
             // Menus 3, 8 and 16 have no case, so clicking them changes nothing on screen except
             // the player reset and the calls above.
-            switch (vertion)
+            switch (menuNumber)
             {
                 case "1":
                     // The dubbing, dialogue, cut-audio and works pages are reused instances and
@@ -204,8 +204,7 @@ namespace ralrinia
                     frame.NavigationService.Navigate(cutAudio);
                     break;
                 case "5":
-                    Splicing splicing = new Splicing();
-                    frame.NavigationService.Navigate(splicing);
+                    frame.NavigationService.Navigate(new Splicing());
                     break;
                 case "6":
                     frame.NavigationService.Navigate(new UserComponent.ToolsComponent.Extract());
@@ -259,9 +258,8 @@ namespace ralrinia
             frame.NavigationService.Navigate(dialogueDubbing);
         }
 
-        public void checkedMenu_4()
+        public void checkedMenu_17()
         {
-            // This selects the works menu (Menu17), not Menu4.
             Menu17.IsChecked = true;
             frame.NavigationService.Navigate(works);
             works.SelecteWorks();
@@ -655,8 +653,7 @@ namespace ralrinia
             else if (tool.content == "音频拼接")
             {
                 Menu5.IsChecked = true;
-                Splicing splicing = new Splicing();
-                frame.NavigationService.Navigate(splicing);
+                frame.NavigationService.Navigate(new Splicing());
             }
             else if (tool.content == "背景音乐")
             {
@@ -681,14 +678,12 @@ namespace ralrinia
             else if (tool.content == "格式转换")
             {
                 Menu9.IsChecked = true;
-                UserComponent.ToolsComponent.Format format = new UserComponent.ToolsComponent.Format();
-                frame.NavigationService.Navigate(format);
+                frame.NavigationService.Navigate(new UserComponent.ToolsComponent.Format());
             }
             else if (tool.content == "音频提取")
             {
                 Menu11.IsChecked = true;
-                UserComponent.ToolsComponent.ExtractAudio extractAudio = new UserComponent.ToolsComponent.ExtractAudio();
-                frame.NavigationService.Navigate(extractAudio);
+                frame.NavigationService.Navigate(new UserComponent.ToolsComponent.ExtractAudio());
             }
         }
 

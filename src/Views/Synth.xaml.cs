@@ -173,7 +173,7 @@ namespace ralrinia.Views
             }
             NAudioPlayerUtil.Instance.DisPose();
             MainWindow.Instance.CloseSynth();
-            MainWindow.Instance.checkedMenu_4();
+            MainWindow.Instance.checkedMenu_17();
         }
 
         private void Report(object sender, RoutedEventArgs e)
