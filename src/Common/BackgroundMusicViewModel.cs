@@ -78,8 +78,7 @@ namespace ralrinia.Common
             }
             else //查服务器并缓存
             {
-                JObject responseData_ = await RequestApi.queryOnlineMusicList(null);
-                JObject responseData = responseData_;
+                JObject responseData = await RequestApi.queryOnlineMusicList(null);
                 // The work is sent back to the UI thread with Dispatcher.Invoke, since collections
                 // bound to the UI are changed there. Application.Current must exist.
                 await Task.Run(() =>

@@ -22,8 +22,7 @@ namespace ralrinia.Views
             if (!(DataContext is BackgroundMusicViewModel))
             {
                 // 先构造完再设为 DataContext：取缓存时构造函数里已换掉了各列表对象，绑定要拿到换后的实例
-                BackgroundMusicViewModel viewModel = new BackgroundMusicViewModel();
-                DataContext = viewModel;
+                DataContext = new BackgroundMusicViewModel();
             }
         }
 
