@@ -101,10 +101,10 @@ namespace ralrinia.Views
                 this._mainWindow.checkedMenu_1();
             };
 
-            Delegate_Anchor.Get += delegate (Edit_Anchor Edit_Anchor)
+            Delegate_Anchor.Get += delegate (Edit_Anchor editAnchor)
             {
-                string anchorId = Edit_Anchor.anchorId;
-                string anchorName_ = Edit_Anchor.anchorName;
+                string anchorId = editAnchor.anchorId;
+                string anchorName_ = editAnchor.anchorName;
 
                 // A request without both an id and a name is ignored.
                 if (anchorId == null || "" == anchorId || anchorName_ == null || "" == anchorName_)
@@ -112,13 +112,13 @@ namespace ralrinia.Views
                     return;
                 }
 
-                var ObservableDubbingAnchor = new System.Collections.ObjectModel.ObservableCollection<DubbingAnchorModel>();
+                var dubbingAnchors = new System.Collections.ObjectModel.ObservableCollection<DubbingAnchorModel>();
                 try
                 {
                     // The anchor list is cached as JSON in settings. If parsing fails, the message
                     // is shown and the collection stays empty, so the lookup below finds nothing
                     // and returns.
-                    ObservableDubbingAnchor = (JsonConvert.DeserializeObject(UserInfo.GetSettingString("AnchorDatas")) as JArray).ToObject<System.Collections.ObjectModel.ObservableCollection<DubbingAnchorModel>>();
+                    dubbingAnchors = (JsonConvert.DeserializeObject(UserInfo.GetSettingString("AnchorDatas")) as JArray).ToObject<System.Collections.ObjectModel.ObservableCollection<DubbingAnchorModel>>();
                 }
                 catch (Exception ex)
                 {
@@ -126,7 +126,7 @@ namespace ralrinia.Views
                 }
 
                 // Both id and name must match.
-                var anchorInfo = ObservableDubbingAnchor.FirstOrDefault(anchor => anchor.id == anchorId && anchor.name == anchorName_);
+                var anchorInfo = dubbingAnchors.FirstOrDefault(anchor => anchor.id == anchorId && anchor.name == anchorName_);
                 if (anchorInfo == null)
                 {
                     return;
@@ -511,8 +511,7 @@ namespace ralrinia.Views
             }
 
 
-            string mp3Url = synthResult["intactOssUrl"].ToString();
-            splitData.intactUrl = mp3Url;
+            splitData.intactUrl = synthResult["intactOssUrl"].ToString();
 
             return true;
         }
@@ -553,25 +552,25 @@ namespace ralrinia.Views
             }
 
 
-            JObject dt = await RequestApi.SplitText(new JObject
+            JObject splitObject = await RequestApi.SplitText(new JObject
                 {
                     { "text", text }
                 });
 
             // A failed split was already shown by requestSynth; callers stop on null.
-            if (null == dt)
+            if (null == splitObject)
             {
                 return null;
             }
 
 
-            int totalFrames = (int)dt["totalFrames"];
+            int totalFrames = (int)splitObject["totalFrames"];
             // serverUri holds the segment texts. Null entries are dropped.
-            string[] textArray = dt["serverUri"].Select(j => (string)j).OfType<string>().ToArray();
+            string[] textArray = splitObject["serverUri"].Select(j => (string)j).OfType<string>().ToArray();
             // Filled slot by slot as each segment is synthesized.
             string[] urlArray = new string[totalFrames];
 
-            string taskId = dt["taskId"].ToString();
+            string taskId = splitObject["taskId"].ToString();
             return new SplitDataModel(1, 1, totalFrames, textArray, urlArray, taskId, backgroundMusicModel == null ? "" : backgroundMusicModel.url, "");
         }
 
