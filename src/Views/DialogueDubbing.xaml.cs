@@ -102,12 +102,8 @@ namespace ralrinia.Views
         /// <param name="e"></param>
         private void DialogueDubbing_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            // 获取窗口的实际宽度和高度
-            double windowWidth = ActualWidth;
-            double windowHeight = ActualHeight;
-
             // The input box follows the control width, for example 1000 wide gives 800.
-            this.text.Width = windowWidth * 0.8;
+            this.text.Width = ActualWidth * 0.8;
         }
 
         private void ShowAnchor(object sender, RoutedEventArgs e)
@@ -237,7 +233,7 @@ namespace ralrinia.Views
 
             // 服务器音素地址
             string[] serverUri = splitObject["serverUri"].
-                Select(j => (string)j).ToArray().OfType<string>().ToArray();
+                Select(j => (string)j).OfType<string>().ToArray();
 
             string[] mp3Urls = new string[totalFrames];
             string taskId = splitObject["taskId"].ToString();
@@ -284,21 +280,21 @@ namespace ralrinia.Views
             // Sums the length of the existing lines. The limits compare raw input length, while
             // the stored text is filtered. For example, 4,900 existing characters plus 150 new
             // gives 5,050, which a non-SVIP user cannot add.
-            int tcNum = 0;
+            int textLength = 0;
             for (int i = 0; i < dialogueAnchors.Count; i++)
             {
-                tcNum += dialogueAnchors[i].text.Length;
+                textLength += dialogueAnchors[i].text.Length;
             }
 
-            // 如果非会员用户tc超过5000，则不允许添加并提示
-            if ("1" != UserInfo.GetSettingString("isinsvip") && (tcNum + this.text.Text.Length) > 5000)
+            // 如果非会员用户字数超过5000，则不允许添加并提示
+            if ("1" != UserInfo.GetSettingString("isinsvip") && (textLength + this.text.Text.Length) > 5000)
             {
                 MessageBox.Show("非超级会员限制5000字");
                 return;
             }
 
             // 无论什么会员都限制了总长度10000不可超过
-            if ((tcNum + this.text.Text.Length) > 10000)
+            if ((textLength + this.text.Text.Length) > 10000)
             {
                 MessageBox.Show("超级会员限制10000字");
                 return;
@@ -317,11 +313,11 @@ namespace ralrinia.Views
                 anchorModel = anchorModel
             });
 
-            bool flag = await Synth();
+            bool synthesized = await Synth();
             this._mainWindow.CloseLoadingSynth();
 
             // A line that failed to synthesize is taken out again, and its text stays in the box.
-            if (!flag)
+            if (!synthesized)
             {
                 dialogueAnchors.Remove(dialogueAnchors.Last());
                 return;
@@ -373,7 +369,7 @@ namespace ralrinia.Views
 
             // The split call is sent with empty text and is used only to obtain a taskId that
             // every frame shares.
-            string taskId = await this.SplitText_();
+            string taskId = await this.GetTaskId();
             if ("" == taskId)
             {
                 ChangePlayStatus("-1");
@@ -383,13 +379,13 @@ namespace ralrinia.Views
             {
                 // Frames are numbered 0 to Count-1, with Count as the total. For example, three
                 // lines send frames "0", "1" and "2" of "3".
-                bool flag = await this.Synth_out(
+                bool synthesized = await this.SynthLine(
                     i.ToString(),
                     this.dialogueAnchors.Count.ToString(),
                     taskId,
                     this.dialogueAnchors[i]
                 );
-                if (!flag)
+                if (!synthesized)
                 {
                     ChangePlayStatus("-1");
                     break;
@@ -510,7 +506,7 @@ namespace ralrinia.Views
 
             // A reply with no "code" key counts as success. Only a code other than "200" fails,
             // and its message is shown.
-            if (synth.ContainsKey("code") == true && "200" != synth["code"].ToString())
+            if (synth.ContainsKey("code") && "200" != synth["code"].ToString())
             {
                 MessageBox.Show(synth["message"].ToString());
                 return false;
@@ -531,7 +527,7 @@ namespace ralrinia.Views
         /// <param name="taskId"></param>
         /// <param name="dialogueAnchor"></param>
         /// <returns></returns>
-        private async Task<bool> Synth_out(string currentFrame,string totalFrame,string taskId,DialogueAnchor dialogueAnchor)
+        private async Task<bool> SynthLine(string currentFrame,string totalFrame,string taskId,DialogueAnchor dialogueAnchor)
         {
             JObject advance = new JObject();
             advance.Add("afterTextTime", "");
@@ -565,7 +561,7 @@ namespace ralrinia.Views
                 return false;
             }
 
-            if (synth.ContainsKey("code") == true && "200" != synth["code"].ToString())
+            if (synth.ContainsKey("code") && "200" != synth["code"].ToString())
             {
                 MessageBox.Show(synth["message"].ToString());
                 return false;
@@ -697,7 +693,7 @@ namespace ralrinia.Views
 
             _mainWindow.ShowLoadingSynth();
 
-            string taskId = await this.SplitText_();
+            string taskId = await this.GetTaskId();
             if ("" == taskId)
             {
                 _mainWindow.CloseLoadingSynth();
@@ -709,14 +705,14 @@ namespace ralrinia.Views
             {
                 totalText = totalText + this.dialogueAnchors[i].text + ",";
 
-                bool flag = await this.Synth_out(
+                bool synthesized = await this.SynthLine(
                     i.ToString(),
                     this.dialogueAnchors.Count.ToString(),
                     taskId,
                     this.dialogueAnchors[i]
                 );
 
-                if (!flag)
+                if (!synthesized)
                 {
                     _mainWindow.CloseLoadingSynth();
                     break;
@@ -747,7 +743,7 @@ namespace ralrinia.Views
             }
         }
 
-        private async Task<string> SplitText_()
+        private async Task<string> GetTaskId()
         {
             JObject response = await RequestApi.SplitText(new JObject()
             {
