@@ -75,7 +75,7 @@ namespace ralrinia.Utils
 
         public void Play(string url)
         {
-            Play(url, (Action<string>)null);
+            Play(url, null);
         }
     }
 
